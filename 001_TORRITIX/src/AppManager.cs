@@ -201,7 +201,7 @@ namespace TORRITIX
                         BinaryFormatter bf = new BinaryFormatter();
                         MemoryStream ms = new MemoryStream();
 
-                        // Base64Transformation defaults to CryptoStream, so the serialized bytes
+                        // Base64Transformation defaults to NoCompresion, so the serialized bytes
                         // are Base64 encoded without compression; RestoreSettingsData decodes them
                         // the same way.
                         bf.Serialize(ms, v);

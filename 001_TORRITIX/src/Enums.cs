@@ -17,6 +17,7 @@ namespace TORRITIX
 	{
 		bool3_false = 0,
 		bool3_true = 1,
-		bool3_default
+		bool3_default,
+		bool3_undefinied = bool3_false
 	}
 }

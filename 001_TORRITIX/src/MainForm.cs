@@ -1,6 +1,5 @@
 using System.Windows.Forms;
 using DevExpress.XtraBars;
-using TORRITIX.UserIntefaceModule.CommandsManager;
 namespace TORRITIX
 {
     public class MainForm : ToolbarGridForm

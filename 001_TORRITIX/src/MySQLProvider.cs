@@ -71,6 +71,7 @@ namespace TORRITIX
 
                     mySqlCommand.CommandText = String.Format("GRANT ALL PRIVILEGES ON {0}.* TO '{1}'@'%'", QuoteIdentifier(DatabaseName), EscapeLiteral(UserName));
                     mySqlCommand.ExecuteNonQuery();
+                    Connection.ChangeDatabase(DatabaseName);
 
                     //Dodanie do bazy danych tabeli parametrów z nr wersji i guiid 
                     mySqlCommand.CommandText = String.Format("CREATE TABLE pragma (`key` varchar(50),value varchar(255))");

@@ -78,10 +78,6 @@ namespace TORRITIX
 
 
 
-    public enum CompresionType
-    {
-        CryptoStream, GZipStream, DeflateStream
-    }
     /// <summary>
     /// Base64 encodes or decodes a byte buffer, with optional GZip or Deflate compression applied
     /// before encoding and after decoding. Call SetSource first, then Code or DeCode, and only then
@@ -147,7 +143,7 @@ namespace TORRITIX
 
 
         /// <summary>
-        /// CryptoStream, the default, falls through the switch, so the data is only Base64 encoded.
+        /// NoCompresion, the default, falls through the switch, so the data is only Base64 encoded.
         /// </summary>
         public void Code()
         {

@@ -1,5 +1,4 @@
 using System.Xml.Serialization;
-using TORRITIX.DataStructures;
 
 namespace TORRITIX.Partners
 {

@@ -27,7 +27,7 @@ namespace S6Prot
 
             if (Params.ContainsKey("ret"))
             {
-                var process_ret = Process.GetProcessesByName(Path.GetFileNameWithoutExtension(Params["ret"]));
+                var process_ret = Array.FindAll(Process.GetProcesses(), p => IsRunning(p, Params["ret"]));
 
                 if (process_ret != null)
                 {
@@ -185,6 +185,20 @@ namespace S6Prot
             process.RedirectStandardOutput = false;
 
             using (var proc_start = Process.Start(process)) { }
+        }
+
+        // Under Mono the program is an argument of a "mono" process, so the command line is read too
+        static bool IsRunning(Process process, string program)
+        {
+            try
+            {
+                return string.Compare(process.ProcessName, Path.GetFileNameWithoutExtension(program), true) == 0
+                    || process.Id != Process.GetCurrentProcess().Id && Array.Exists(File.ReadAllText("/proc/" + process.Id + "/cmdline").Split('\0'), a => Path.GetFileName(a) == Path.GetFileName(program));
+            }
+            catch (Exception)
+            {
+                return false;
+            }
         }
 
         static bool CheckLocked(string filename)

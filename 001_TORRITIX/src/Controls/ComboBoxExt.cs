@@ -10,7 +10,9 @@ namespace TORRITIX.Controls
 		first = 1,
 		last = 2,
 		restorelayout = 3,
-		predefined = 4
+		predefined = 4,
+		None = none,
+		NotSet = none
 	}
 
 	/// <summary>

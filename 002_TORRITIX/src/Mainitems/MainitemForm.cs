@@ -137,7 +137,7 @@ namespace TORRITIX.Mainitems
                         comm.Parameters.Add(string.Format("@{0}", kvp.Key), kvp.Value.DbType).Value=kvp.Value.GetValue();
                 }
                 comm.ExecuteNonQuery();
- 
+                if (retRowId) rowId = conn.LastInsertRowId;
 
             }
             catch (Exception ex)

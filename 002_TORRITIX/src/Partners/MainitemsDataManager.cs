@@ -1,5 +1,3 @@
-using App;
-using Common;
 
 namespace TORRITIX.Partners
 {

@@ -1,0 +1,16 @@
+using System;
+using System.IO;
+
+namespace TORRITIX.Tests
+{
+    /// <summary>The program's AppManager over a new, empty data folder, checked as the start does.</summary>
+    public static class TestApp
+    {
+        public static AppManager Create()
+        {
+            AppManager app = Program.CreateAppManager(Path.Combine(Path.GetTempPath(), "torritix-tests", Guid.NewGuid().ToString("N")));
+            app.CheckDb();
+            return app;
+        }
+    }
+}
