@@ -3,7 +3,6 @@ using System.Text;
 using MySql.Data.MySqlClient;
 using System.Reflection;
 using System.Windows.Forms;
-using DevExpress.XtraTab;
 
 namespace TORRITIX 
 {

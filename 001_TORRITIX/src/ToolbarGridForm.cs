@@ -11,12 +11,9 @@ namespace TORRITIX
     using System.IO;
     using System.Text;
     using System.Windows.Forms;
-    using DevExpress.Data;
     using DevExpress.Utils;
-    using DevExpress.Utils.Menu;
     using DevExpress.XtraBars;
     using DevExpress.XtraEditors;
-    using DevExpress.XtraEditors.Container;
     using DevExpress.XtraEditors.Controls;
     using DevExpress.XtraEditors.Repository;
     using DevExpress.XtraGrid;

@@ -6,7 +6,6 @@ using System.Windows.Forms;
 using System.Xml;
 using DevExpress.XtraBars;
 using DevExpress.XtraEditors.DXErrorProvider;
-using DevExpress.XtraEditors.ViewInfo;
 using System.Globalization;
 using DevExpress.XtraEditors.Repository;
 

@@ -6,7 +6,6 @@ using System.Collections.Generic;
 
 using DevExpress.Utils;
 using DevExpress.XtraEditors;
-using DevExpress.XtraTab;
 using DevExpress.XtraTreeList;
 using DevExpress.XtraTreeList.Nodes;
 using DevExpress.XtraTreeList.Columns;
