@@ -13,7 +13,7 @@ namespace TORRITIX
         public static string[] NumDictionary2 = new string[] { "", "", "dwadzieścia", "trzydzieści", "czterdzieści", "pięćdziesiąt", "sześćdziesiąt", "siedemdziesiąt", "osiemdziesiąt", "dziewięćdziesiąt"};
         public static string[] NumDictionary3 = new string[] { "", "sto", "dwieście", "trzysta", "czterysta", "pięćset", "sześćset", "siedemset", "osiemset", "dziewięćset" };
         /// <summary>
-        /// Indexed by group*3 + form: +0 for an empty group, +1 for endings 2 to 4, +2 for all
+        /// Indexed by group*3 + form: +0 for a lone one, +1 for endings 2 to 4, +2 for all
         /// others; group 0 has no word.
         /// </summary>
         public static string[] MianDictionary = new string[] { "", "", "", "tysiąc", "tysiące", "tysięcy", "milion", "miliony", "milionów", "miliard", "miliardy", "miliardów" };
@@ -21,7 +21,7 @@ namespace TORRITIX
         public static string[] NumEDictionary1 = new string[] { "", "one", "two", "three", "four", "five", "six", "seven", "eight", "nine", "ten", "eleven", "twelve", "thirteen", "fourteen", "fifteen", "sixteen", "seventeen", "eighteen", "nineteen" };
         public static string[] NumEDictionary2 = new string[] { "", "", "twenty", "thirty", "forty", "fifty", "sixty", "seventy", "eighty", "ninety" };
         public static string[] NumEDictionary3 = new string[] { "", "one hundred", "two hundred", "three hundred", "four hundred", "five hundred", "six hundred", "seven hundred", "eight hundred", "nine hundred" };
-        public static string[] MianEDictionary = new string[] { "", "", "", "thousand", "thousands", "thousand", "million", "millions", "million", "billion", "billion", "billion" };
+        public static string[] MianEDictionary = new string[] { "", "", "", "thousand", "thousand", "thousand", "million", "million", "million", "billion", "billion", "billion" };
 
 
 
@@ -41,8 +41,8 @@ namespace TORRITIX
             StringBuilder spell_value = new StringBuilder();
             for (int i = 0; i < split_value.Length; i++)
             {
-                // Empty pieces from the split are skipped.
-                if (split_value[split_value.Length - 1 - i] != string.Empty)
+                // Empty pieces from the split and all-zero groups are skipped.
+                if (split_value[split_value.Length - 1 - i].Trim('0') != string.Empty)
                 {
                     string temp_val = split_value[split_value.Length - 1 - i].PadLeft(3, '0');
                     // Last two digits when 19 or below, otherwise only the units digit; the tens
@@ -82,7 +82,7 @@ namespace TORRITIX
             StringBuilder spell_value = new StringBuilder();
             for (int i = 0; i < split_value.Length; i++)
             {
-                if (split_value[split_value.Length - 1 - i] != string.Empty)
+                if (split_value[split_value.Length - 1 - i].Trim('0') != string.Empty)
                 {
                     string temp_val = split_value[split_value.Length - 1 - i].PadLeft(3, '0');
                     int bir = Int32.Parse(temp_val.Substring(1, 2));

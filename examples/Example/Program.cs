@@ -1,8 +1,11 @@
 using System;
 using System.Collections.Generic;
 using System.Data;
+using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Text;
+using System.Threading;
 using DevExpress.Spreadsheet;
 using TORRITIX;
 
@@ -17,6 +20,7 @@ namespace Example
             Directory.CreateDirectory(dir);
             Spreadsheet(dir);
             CsvImport(dir);
+            Library();
         }
 
         /// <summary>SpreadSheetManager: a template made from cells, then the rows of a table injected into it.</summary>
@@ -75,6 +79,29 @@ namespace Example
             }
             import.ImportCsv("");
             Console.WriteLine("SpreadSheetImport.ImportCsv(\"\") -> " + import.ImportDiag);
+        }
+
+        /// <summary>NumToSpell, Base64Transformation and Globals: amounts in words, a packed text, the main currencies.</summary>
+        private static void Library()
+        {
+            // As the program runs: a Polish culture, whose ',' decimal separator FullEnSpell reads.
+            Thread.CurrentThread.CurrentCulture = new CultureInfo("pl-PL");
+            Console.WriteLine("NumToSpell.FullSpell(1234567,89) -> " + NumToSpell.FullSpell(1234567.89m));
+            Console.WriteLine("NumToSpell.FullEnSpell(2021,50) -> " + NumToSpell.FullEnSpell(2021.5m));
+
+            Base64Transformation code = new Base64Transformation { CompresionType = CompresionType.DeflateStream };
+            code.SetSource(Encoding.UTF8.GetBytes("Zażółć gęślą jaźń. Zażółć gęślą jaźń."));
+            code.Code();
+            Base64Transformation decode = new Base64Transformation { CompresionType = CompresionType.DeflateStream };
+            decode.SetSource(code.GetBytes());
+            decode.DeCode();
+            Console.WriteLine("Base64Transformation (Deflate) -> " + code.GetString() + " -> " + Encoding.UTF8.GetString(decode.GetBytes()));
+
+            Console.WriteLine("Globals.GetImportantCurrencyCollection()");
+            foreach (KeyValuePair<string, CurrencyInfo> currency in Globals.GetImportantCurrencyCollection())
+            {
+                Console.WriteLine("  " + currency.Key + " " + currency.Value.CurrencySymbol + " " + currency.Value.CurrencyNativeName);
+            }
         }
     }
 }

@@ -55,6 +55,12 @@ namespace DevExpress.XtraEditors.Repository
 
         public EditorButtonCollection Buttons { get; } = new EditorButtonCollection();
         public TextEditStyles TextEditStyle { get; set; }
+
+        /// <summary>A click on one of Buttons in the editor: raises ButtonClick with that button.</summary>
+        public void PerformClick(EditorButton button)
+        {
+            ButtonClick?.Invoke(this, new ButtonPressedEventArgs(button));
+        }
     }
 
     public class RepositoryItemSpinEdit : RepositoryItemButtonEdit

@@ -69,7 +69,7 @@ namespace TORRITIX.Tests
             form.RefreshData(2);
             Ui.Answer(f => f.DialogResult = DialogResult.Yes);
             Ui.Tool(form, "Usuń").PerformClick();
-            Assert.Equal(1L, Ui.Scalar(app, "mainitems", "select controlsmask from groups where rowid=1"));
+            Assert.Equal(1, Ui.Scalar(app, "mainitems", "select controlsmask from groups where rowid=1"));
 
             form.RefreshData(1);
             Ui.Tool(form, "W dół").PerformClick();

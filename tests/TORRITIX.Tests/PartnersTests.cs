@@ -66,7 +66,7 @@ namespace TORRITIX.Tests
 
         public static T Open<T>() where T : Form
         {
-            return Application.OpenForms.OfType<T>().Last();
+            return Application.OpenForms.OfType<T>().Last(f => !f.InvokeRequired);
         }
 
         /// <summary>The toolbar button whose tooltip is the given hint.</summary>
@@ -76,13 +76,13 @@ namespace TORRITIX.Tests
             return item ?? parent.Controls.Cast<Control>().Select(c => Tool(c, hint)).FirstOrDefault(i => i != null);
         }
 
-        /// <summary>Acts on the next modal window (a message box or a dialog) as soon as it shows.</summary>
+        /// <summary>Acts on this thread's next modal window (a message box or a dialog) as soon as it shows.</summary>
         public static void Answer(Action<Form> act)
         {
             Timer timer = new Timer { Interval = 50 };
             timer.Tick += (s, e) =>
             {
-                Form modal = Application.OpenForms.Cast<Form>().LastOrDefault(f => f.Modal);
+                Form modal = Application.OpenForms.Cast<Form>().LastOrDefault(f => f.Modal && !f.InvokeRequired);
                 if (modal != null)
                 {
                     timer.Dispose();

@@ -71,7 +71,7 @@ namespace TORRITIX.Tests
         private static AppManager App(string company)
         {
             AppManager app = TestApp.Create();
-            app.SetSettingObject(new CorporateData { CorporateName = company });
+            app.SetSettingObject(new CorporateData { CorporateName = company, BankList = new Banki[0] });
             return app;
         }
 

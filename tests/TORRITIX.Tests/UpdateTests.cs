@@ -119,7 +119,7 @@ namespace TORRITIX.Tests
         /// <summary>What a click on the item's button in the status bar does.</summary>
         private static void Click(BarItem item)
         {
-            typeof(BarItem).GetMethod("OnItemClick", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(item, new object[] { null });
+            typeof(BarItem).GetMethod("OnItemClick", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(item, null);
         }
     }
 

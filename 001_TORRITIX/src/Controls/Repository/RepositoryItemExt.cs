@@ -302,6 +302,8 @@ namespace TORRITIX.Controls.Repository
 		{
 			// Each call with CustomColors set adds another button and handler.
 			if (CustomColors) InitializeCustomButton();
+			// The swatches need an image list, as Data builds one.
+			if (!NotShowImages) this.SmallImages = new ImageList { ImageSize = new Size(32, 12), TransparentColor = Color.Magenta };
 			Items.Clear();
 			if (mvarZeroItem != null)
 			{
