@@ -20,7 +20,7 @@ namespace TORRITIX.Tests
             using (SQLiteConnection connection = new SQLiteConnection(app.DataManagers["partners"].ConnectionString()))
             {
                 connection.Open();
-                SQLiteCommand command = new SQLiteCommand("insert into partners (partner_shortname, partner_name, partner_nip) values (@s, @n, '5260001246')", connection);
+                SQLiteCommand command = new SQLiteCommand("insert into partners (controlsmask, partner_shortname, partner_name, partner_nip) values (3, @s, @n, '5260001246')", connection);
                 command.Parameters.AddWithValue("@s", "ŻUK");
                 command.Parameters.AddWithValue("@n", "Żuk Spółka Jawna");
                 command.ExecuteNonQuery();

@@ -1,5 +1,9 @@
 using System;
 using System.IO;
+using Xunit;
+
+// Mono's WinForms crashes when windows live on two test threads at once.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 namespace TORRITIX.Tests
 {

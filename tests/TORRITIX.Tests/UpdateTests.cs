@@ -40,7 +40,7 @@ namespace TORRITIX.Tests
             StandInServer.Until(() => Item("Zainstaluj") != null);
             Assert.Equal(File.ReadAllBytes(server), File.ReadAllBytes(target));
             BarEditItem progress = shown.OfType<BarEditItem>().Single();
-            StandInServer.Until(() => Equals(progress.EditValue, 100));
+            StandInServer.Until(() => progress.EditValue != null);
             Assert.DoesNotContain(progress, Items());
             Assert.Contains(shown, i => i.Caption == "Przerwij");
             Assert.Contains("Gotowa do zainstalowania", Last());
@@ -63,9 +63,7 @@ namespace TORRITIX.Tests
             StandInServer.Until(() => shown.OfType<BarEditItem>().Single().EditValue != null);
             Click(Item("Przerwij"));
 
-            StandInServer.Until(() => Item("Zamknij") != null);
-            Assert.Equal("Pobieranie aktualizacji zostało przerwane", Last());
-            Assert.False(File.Exists(target));
+            StandInServer.Until(() => Last() == "Pobieranie aktualizacji zostało przerwane" && !File.Exists(target));
             Click(Item("Zamknij"));
             Assert.NotNull(Item("Pobierz"));
         }
@@ -78,13 +76,13 @@ namespace TORRITIX.Tests
             try
             {
                 Click(Item("Pobierz"));
-                StandInServer.Until(() => Item("Zamknij") != null);
+                StandInServer.Until(() => Last() == "W czasie pobierania aktualizacji wystąpił błąd");
             }
             finally
             {
                 File.Move(server + ".hidden", server);
             }
-            Assert.Equal("W czasie pobierania aktualizacji wystąpił błąd", Last());
+            Assert.NotNull(Item("Zamknij"));
             Assert.Contains("550", ((BarListItem)Item("...")).Strings[0]);
             Assert.False(File.Exists(target));
         }

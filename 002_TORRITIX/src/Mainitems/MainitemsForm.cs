@@ -46,10 +46,19 @@ namespace TORRITIX.Mainitems
             AddButton("button_groups", "Grupy", Toolbar.node_design).ItemClick += buttonGroups_Click;
         }
 
-        private void buttonAdd_Click(object sender, ItemClickEventArgs e)
+        private MainitemForm CreateMainitemForm()
         {
             MainitemForm form = new MainitemForm(appManager);
+            form.N1 = "Pozycja";
+            form.ItemClassification.Add(0, "Towar");
+            form.ItemClassification.Add(1, "Usługa");
             form.OkAction = new Action<long>(RefreshData);
+            return form;
+        }
+
+        private void buttonAdd_Click(object sender, ItemClickEventArgs e)
+        {
+            MainitemForm form = CreateMainitemForm();
             form.InitializeNew();
             form.Show();
         }
@@ -59,8 +68,7 @@ namespace TORRITIX.Mainitems
             DataRow row = MainGridView.GetDataRow(MainGridView.FocusedRowHandle);
             if (row != null)
             {
-                MainitemForm form = new MainitemForm(appManager);
-                form.OkAction = new Action<long>(RefreshData);
+                MainitemForm form = CreateMainitemForm();
                 form.InitializeExist((long)row["rowid"]);
                 form.Show();
             }
