@@ -1,18 +1,15 @@
 // Stand-in for DevExpress (not served by any registry): the XtraGrid views as TORRITIX uses them.
 // GridView shows the rows of its GridControl's DataTable in the visible columns, with an auto-filter
-// row, focus, selection, row handles (data rows from 0), exports (csv itself, xls / xlsx through
-// NPOI) and a column layout saved as XML without a declaration.
+// row, focus, selection, row handles (data rows from 0), exports (csv, xls / xlsx) and a column layout
+// saved as XML, both through TableExport.
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Data;
 using System.Drawing;
-using System.Globalization;
 using System.IO;
 using System.Linq;
-using System.Text;
 using System.Windows.Forms;
-using System.Xml;
 using DevExpress.Utils;
 using DevExpress.XtraGrid.Columns;
 using DevExpress.XtraGrid.Views.Base;
@@ -218,85 +215,37 @@ namespace DevExpress.XtraGrid.Views.Grid
         /// <summary>A header row of captions, then the shown rows; numbers without an editor stay numbers.</summary>
         internal void ExportWorkbook(IWorkbook book, string path)
         {
-            ISheet sheet = book.CreateSheet();
             List<GridColumn> columns = this.Shown.ToList();
-            for (int r = -1; r < this.rows.Count; r++)
-            {
-                IRow row = sheet.CreateRow(r + 1);
-                for (int c = 0; c < columns.Count; c++)
-                {
-                    ICell cell = row.CreateCell(c);
-                    object value = r < 0 || !this.rows[r].Table.Columns.Contains(columns[c].FieldName) ? null : this.rows[r][columns[c].FieldName];
-                    TypeCode type = Convert.GetTypeCode(value);
-                    if (columns[c].ColumnEdit == null && type >= TypeCode.SByte && type <= TypeCode.Decimal)
-                    {
-                        cell.SetCellValue(Convert.ToDouble(value));
-                    }
-                    else
-                    {
-                        cell.SetCellValue(r < 0 ? columns[c].Caption : Text(this.rows[r], columns[c]));
-                    }
-                }
-            }
-
-            using (FileStream file = File.Create(path))
-            {
-                book.Write(file);
-            }
+            TableExport.Workbook(book, path, columns.Select(c => c.Caption), this.rows.Select(r => columns.Select(c => c.ColumnEdit == null ? Value(r, c) : Text(r, c))));
         }
 
-        /// <summary>A header line of captions, then the shown rows, split by the culture's list separator.</summary>
+        /// <summary>A header line of captions, then the shown rows' texts.</summary>
         internal void ExportCsv(string path)
         {
-            string separator = CultureInfo.CurrentCulture.TextInfo.ListSeparator;
             List<GridColumn> columns = this.Shown.ToList();
-            var csv = new StringBuilder();
-            csv.Append(string.Join(separator, columns.Select(c => Quote(c.Caption, separator)))).Append("\r\n");
-            foreach (DataRow row in this.rows)
-            {
-                csv.Append(string.Join(separator, columns.Select(c => Quote(Text(row, c), separator)))).Append("\r\n");
-            }
-
-            File.WriteAllText(path, csv.ToString(), Encoding.UTF8);
+            TableExport.Csv(path, columns.Select(c => c.Caption), this.rows.Select(r => columns.Select(c => Text(r, c))));
         }
 
         public override void SaveLayoutToStream(Stream stream)
         {
-            var settings = new XmlWriterSettings { OmitXmlDeclaration = true, Encoding = new UTF8Encoding(false), CloseOutput = false };
-            using (XmlWriter writer = XmlWriter.Create(stream, settings))
-            {
-                writer.WriteStartElement("columns");
-                foreach (GridColumn column in this.Columns)
-                {
-                    writer.WriteStartElement("column");
-                    writer.WriteAttributeString("FieldName", column.FieldName);
-                    writer.WriteAttributeString("Width", XmlConvert.ToString(column.Width));
-                    writer.WriteAttributeString("Visible", XmlConvert.ToString(column.Visible));
-                    writer.WriteAttributeString("VisibleIndex", XmlConvert.ToString(column.VisibleIndex));
-                    writer.WriteEndElement();
-                }
-
-                writer.WriteEndElement();
-            }
+            TableExport.SaveLayout(stream, this.Columns.Select(c => (c.FieldName, c.Width, c.Visible, c.VisibleIndex)));
         }
 
         /// <summary>Each saved column goes to the first not yet restored column with its FieldName.</summary>
         public override void RestoreLayoutFromStream(Stream stream)
         {
-            var document = new XmlDocument { XmlResolver = null };
-            document.Load(stream);
             List<GridColumn> left = this.Columns.ToList();
-            foreach (XmlElement element in document.DocumentElement.SelectNodes("column"))
+            TableExport.RestoreLayout(stream, (fieldName, width, visible, visibleIndex) =>
             {
-                GridColumn column = left.FirstOrDefault(c => c.FieldName == element.GetAttribute("FieldName"));
+                GridColumn column = left.FirstOrDefault(c => c.FieldName == fieldName);
                 if (column != null)
                 {
                     left.Remove(column);
-                    column.Width = XmlConvert.ToInt32(element.GetAttribute("Width"));
-                    column.Visible = XmlConvert.ToBoolean(element.GetAttribute("Visible"));
-                    column.VisibleIndex = XmlConvert.ToInt32(element.GetAttribute("VisibleIndex"));
+                    column.Width = width;
+                    column.Visible = visible;
+                    column.VisibleIndex = visibleIndex;
                 }
-            }
+            });
 
             if (this.grid != null)
             {
@@ -399,17 +348,9 @@ namespace DevExpress.XtraGrid.Views.Grid
 
         private static GridColumn Column(DataGridView box, int index) => (GridColumn)box.Columns[index].Tag;
 
-        /// <summary>The cell's text: through the column's editor where it has one.</summary>
-        internal static string Text(DataRow row, GridColumn column)
-        {
-            object value = row.Table.Columns.Contains(column.FieldName) ? row[column.FieldName] : null;
-            return column.ColumnEdit != null ? column.ColumnEdit.GetDisplayText(value) : Convert.ToString(value);
-        }
+        private static object Value(DataRow row, GridColumn column) => row.Table.Columns.Contains(column.FieldName) ? row[column.FieldName] : null;
 
-        private static string Quote(string text, string separator)
-        {
-            bool quote = text.Contains(separator) || text.Contains("\"") || text.Contains("\n") || text.Contains("\r");
-            return quote ? "\"" + text.Replace("\"", "\"\"") + "\"" : text;
-        }
+        /// <summary>The cell's text: through the column's editor where it has one.</summary>
+        internal static string Text(DataRow row, GridColumn column) => column.ColumnEdit != null ? column.ColumnEdit.GetDisplayText(Value(row, column)) : Convert.ToString(Value(row, column));
     }
 }
