@@ -187,13 +187,21 @@ namespace S6Prot
             using (var proc_start = Process.Start(process)) { }
         }
 
-        // Under Mono the program is an argument of a "mono" process, so the command line is read too
+        // Under Mono the program is the assembly argument of a "mono" process (the first argument
+        // after mono's own options), so that command line is read too
         static bool IsRunning(Process process, string program)
         {
             try
             {
-                return string.Compare(process.ProcessName, Path.GetFileNameWithoutExtension(program), true) == 0
-                    || process.Id != Process.GetCurrentProcess().Id && Array.Exists(File.ReadAllText("/proc/" + process.Id + "/cmdline").Split('\0'), a => Path.GetFileName(a) == Path.GetFileName(program));
+                if (string.Compare(process.ProcessName, Path.GetFileNameWithoutExtension(program), true) == 0)
+                {
+                    return true;
+                }
+
+                var argv = File.ReadAllText("/proc/" + process.Id + "/cmdline").Split('\0');
+                var assembly = Array.FindIndex(argv, 1, a => !a.StartsWith("-"));
+                return process.Id != Process.GetCurrentProcess().Id && Path.GetFileName(argv[0]).StartsWith("mono")
+                    && assembly > 0 && Path.GetFileName(argv[assembly]) == Path.GetFileName(program);
             }
             catch (Exception)
             {

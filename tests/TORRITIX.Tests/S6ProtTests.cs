@@ -71,10 +71,11 @@ namespace TORRITIX.Tests
         [Fact]
         public void RetEndsTheProgramAndStartsItWithTheMessage()
         {
-            string program = Path.Combine(dir, "s6prot-probe");
-            File.WriteAllText(program, "#!/bin/bash\necho \"started: $1\" >> \"$0.out\"\nread -t 20 line\n");
-            StandInServer.Run("chmod", "+x " + program);
-            using (Process running = Process.Start(new ProcessStartInfo(program) { UseShellExecute = false, RedirectStandardInput = true }))
+            // A program run by mono, as TORRITIX runs here; S6Prot itself runs under a wrapper (timeout) that must survive.
+            string program = Path.Combine(dir, "probe.exe");
+            File.WriteAllText(program + ".cs", "class Probe { static void Main(string[] a) { System.IO.File.AppendAllText(\"" + program + ".out\", \"started: \" + string.Join(\" \", a) + \"\\n\"); System.Threading.Thread.Sleep(20000); } }");
+            Assert.Equal(0, StandInServer.Run("mcs", "-out:" + program + " " + program + ".cs"));
+            using (Process running = Process.Start(new ProcessStartInfo("mono", program) { UseShellExecute = false }))
             {
                 StandInServer.Until(() => File.Exists(program + ".out"));
 
@@ -89,7 +90,7 @@ namespace TORRITIX.Tests
         private static void S6Prot(params string[] args)
         {
             string exe = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "S6Prot.exe");
-            using (Process process = Process.Start(new ProcessStartInfo("mono", "\"" + exe + "\" \"" + string.Join("\" \"", args) + "\"") { UseShellExecute = false, RedirectStandardInput = true }))
+            using (Process process = Process.Start(new ProcessStartInfo("timeout", "60 mono \"" + exe + "\" \"" + string.Join("\" \"", args) + "\"") { UseShellExecute = false, RedirectStandardInput = true }))
             {
                 process.WaitForExit();
                 Assert.Equal(0, process.ExitCode);
