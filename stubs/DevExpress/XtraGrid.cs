@@ -88,11 +88,20 @@ namespace DevExpress.XtraGrid
         }
     }
 
-    /// <summary>Enter and Delete are left to the KeyDown handlers: the grid neither moves nor deletes on them.</summary>
+    /// <summary>
+    /// Enter and Delete are left to the KeyDown handlers: the grid neither moves nor deletes on them.
+    /// Enter in the filter row's cell being edited only ends the edit, which applies the typed text.
+    /// </summary>
     internal class GridBox : DataGridView
     {
         protected override bool ProcessDataGridViewKey(KeyEventArgs e)
         {
+            if (e.KeyCode == Keys.Enter && this.IsCurrentCellInEditMode
+                && ((GridControl)this.Parent).MainView is ColumnView view && view.FocusedRowHandle == GridControl.AutoFilterRowHandle)
+            {
+                return this.EndEdit();
+            }
+
             return e.KeyCode == Keys.Enter || e.KeyCode == Keys.Delete || base.ProcessDataGridViewKey(e);
         }
     }

@@ -504,10 +504,10 @@ namespace DevExpress.XtraReports.ReportGeneration
     public static class ReportGenerator
     {
         /// <summary>
-        /// A report of the view's visible columns in their visible order: a group header and a detail
-        /// band, each with a one-row table 650 wide whose cells share it by the columns' widths. The
-        /// header cells show the captions; their "[FieldName]" binding (on Tag, never printed) only
-        /// names the column, the detail cells bind it to Text.
+        /// A report of the view's shown rows and its visible columns in their visible order: a group
+        /// header and a detail band, each with a one-row table 650 wide whose cells share it by the
+        /// columns' widths. The header cells show the captions; their "[FieldName]" binding (on Tag,
+        /// never printed) only names the column, the detail cells bind it to Text.
         /// </summary>
         public static XtraReport GenerateReport(GridView view)
         {
@@ -527,7 +527,14 @@ namespace DevExpress.XtraReports.ReportGeneration
                 detailRow.Cells.Add(detailCell);
             }
 
-            XtraReport report = new XtraReport { DataSource = view.DataSource };
+            // The rows the view shows (the filter row applied), in its order
+            DataTable shown = (view.DataSource as DataTable)?.Clone();
+            for (int handle = 0; shown != null && view.GetDataRow(handle) != null; handle++)
+            {
+                shown.ImportRow(view.GetDataRow(handle));
+            }
+
+            XtraReport report = new XtraReport { DataSource = shown ?? view.DataSource };
             report.Bands.AddRange(new Band[] { new TopMarginBand(), TableBand(new GroupHeaderBand(), headerRow), TableBand(new DetailBand(), detailRow), new BottomMarginBand() });
             return report;
         }

@@ -1,6 +1,8 @@
 using System;
+using System.Diagnostics;
 using System.Globalization;
 using System.IO;
+using System.Text;
 using System.Windows.Forms;
 using DevExpress.XtraGrid;
 using DevExpress.XtraGrid.Columns;
@@ -80,10 +82,43 @@ namespace TORRITIX.Tests
 
             Press(list, Keys.F7);
             Assert.Equal(GridControl.AutoFilterRowHandle, list.MainGridView.FocusedRowHandle);
-            ((DataGridView)list.gridControl.Controls[0]).CurrentCell.Value = "et";
+            // Typed into the filter row and confirmed with Enter, as the keyboard does it
+            DataGridView box = (DataGridView)list.gridControl.Controls[0];
+            box.BeginEdit(false);
+            box.EditingControl.Text = "et";
+            Message enter = Message.Create(box.EditingControl.Handle, 0x100, (IntPtr)Keys.Enter, IntPtr.Zero);
+            box.EditingControl.PreProcessMessage(ref enter);
+            Assert.Equal(11, raised);
             Assert.Equal("BETA", list.MainGridView.GetDataRow(0)["partner_shortname"]);
             Assert.Null(list.MainGridView.GetDataRow(1));
             list.Close();
+        }
+
+        [Fact]
+        public void CtrlCPutsTheFocusedCellOnTheClipboard()
+        {
+            Environment.SetEnvironmentVariable("PATH", Path.Combine(StandInServer.Root(), "stubs") + ":" + Environment.GetEnvironmentVariable("PATH"));
+            PartnersForm list = OpenPartners(AppWithPartners());
+            DataGridView box = (DataGridView)list.gridControl.Controls[0];
+            list.MainGridView.FocusedRowHandle = 1;
+            box.CurrentCell = box[2, box.CurrentCellAddress.Y];
+            Press(list, Keys.Control | Keys.C);
+            list.Close();
+
+            string copied = "";
+            StandInServer.Until(() => (copied = Clipboard()) != "");
+            Assert.Equal("Gdańsk", copied);
+        }
+
+        private static string Clipboard()
+        {
+            ProcessStartInfo xclip = new ProcessStartInfo("xclip", "-o -selection clipboard") { UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true, StandardOutputEncoding = Encoding.UTF8 };
+            using (Process process = Process.Start(xclip))
+            {
+                string text = process.StandardOutput.ReadToEnd();
+                process.WaitForExit();
+                return text;
+            }
         }
 
         [Fact]

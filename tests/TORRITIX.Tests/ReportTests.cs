@@ -32,6 +32,10 @@ namespace TORRITIX.Tests
             list.Show();
 
             string text = PdfText((XtraReport)Ui.Call(list, "CreateReport"));
+            // With the filter row leaving one row, the report holds only that row
+            list.MainGridView.FocusedRowHandle = DevExpress.XtraGrid.GridControl.AutoFilterRowHandle;
+            ((System.Windows.Forms.DataGridView)list.gridControl.Controls[0]).CurrentCell.Value = "żu";
+            string filtered = PdfText((XtraReport)Ui.Call(list, "CreateReport"));
             list.Close();
 
             Assert.Contains("Kowalski i Syn Łódź", text);
@@ -40,6 +44,8 @@ namespace TORRITIX.Tests
             Assert.Contains("Żuk Spółka Jawna", text);
             Assert.Contains("Acme Sp. z o.o.", text);
             Assert.DoesNotContain("5260001246", text);
+            Assert.Contains("Żuk Spółka Jawna", filtered);
+            Assert.DoesNotContain("Acme", filtered);
         }
 
         [Fact]
