@@ -3,6 +3,7 @@
 // Only the members TORRITIX calls.
 using System;
 using System.Collections.Generic;
+using System.Drawing;
 using System.Windows.Forms;
 using DevExpress.Utils;
 using DevExpress.XtraEditors.Controls;
@@ -108,11 +109,24 @@ namespace DevExpress.XtraEditors.Repository
 
         public override string GetDisplayText(object value)
         {
+            ImageComboBoxItem entry = Entry(value);
+            return entry != null ? entry.Description : base.GetDisplayText(value);
+        }
+
+        /// <summary>The image of the value's entry in SmallImages, or null.</summary>
+        internal Image GetImage(object value)
+        {
+            ImageComboBoxItem entry = Entry(value);
+            return entry != null && SmallImages is ImageList images && entry.ImageIndex >= 0 && entry.ImageIndex < images.Images.Count ? images.Images[entry.ImageIndex] : null;
+        }
+
+        private ImageComboBoxItem Entry(object value)
+        {
             foreach (object item in Items)
             {
-                if (item is ImageComboBoxItem entry && Equals(entry.Value, value)) return entry.Description;
+                if (item is ImageComboBoxItem entry && Equals(entry.Value, value)) return entry;
             }
-            return base.GetDisplayText(value);
+            return null;
         }
     }
 

@@ -6,6 +6,7 @@ using System.Collections.ObjectModel;
 using System.Collections.Specialized;
 using System.ComponentModel;
 using System.Drawing;
+using System.Globalization;
 using System.Windows.Forms;
 using DevExpress.XtraEditors.Controls;
 using DevExpress.XtraEditors.Repository;
@@ -289,11 +290,13 @@ namespace DevExpress.XtraBars
 
     /// <summary>
     /// An item showing its value through a repository item: a progress bar for
-    /// RepositoryItemProgressBar, otherwise the value's display text.
+    /// RepositoryItemProgressBar, a date picker for RepositoryItemDateEdit (its pick becomes the
+    /// EditValue), otherwise the value's display text.
     /// </summary>
     public class BarEditItem : BarItem
     {
         private object editValue;
+        private bool updating;
 
         public RepositoryItem Edit { get; set; }
         public int EditWidth { get; set; } = 100;
@@ -310,11 +313,32 @@ namespace DevExpress.XtraBars
             {
                 return new ToolStripProgressBar { Minimum = progress.Minimum, Maximum = progress.Maximum, AutoSize = false, Width = EditWidth };
             }
+            if (Edit is RepositoryItemDateEdit date)
+            {
+                // A one-letter display format is a standard pattern, e.g. "y" month and year
+                string format = date.DisplayFormat.FormatString;
+                var picker = new DateTimePicker { Format = DateTimePickerFormat.Custom };
+                picker.CustomFormat = format.Length == 1 ? CultureInfo.CurrentCulture.DateTimeFormat.GetAllDateTimePatterns(format[0])[0] : format;
+                picker.ValueChanged += (s, e) => { if (!updating) EditValue = picker.Value; };
+                return new ToolStripControlHost(picker);
+            }
             return new ToolStripLabel();
         }
 
         internal override void Update(ToolStripItem tsi)
         {
+            if (tsi is ToolStripControlHost host && host.Control is DateTimePicker picker)
+            {
+                // The range where it is set; a value outside it is kept, not shown
+                var date = (RepositoryItemDateEdit)Edit;
+                updating = true;
+                if (date.MinValue != default(DateTime)) picker.MinDate = date.MinValue;
+                if (date.MaxValue != default(DateTime)) picker.MaxDate = date.MaxValue;
+                if (editValue is DateTime value && value >= picker.MinDate && value <= picker.MaxDate) picker.Value = value;
+                picker.Enabled = Enabled;
+                updating = false;
+                return;
+            }
             base.Update(tsi);
             if (tsi is ToolStripProgressBar bar)
             {

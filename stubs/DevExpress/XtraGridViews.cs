@@ -1,6 +1,6 @@
 // Stand-in for DevExpress (not served by any registry): the XtraGrid views as TORRITIX uses them.
 // GridView shows the rows of its GridControl's DataTable in the visible columns, with an auto-filter
-// row, focus, selection, row handles (data rows from 0), exports (csv, xls / xlsx) and a column layout
+// row, image combo entries with their images, focus, selection, row handles (data rows from 0), exports (csv, xls / xlsx) and a column layout
 // saved as XML, both through TableExport.
 using System;
 using System.Collections.Generic;
@@ -11,6 +11,7 @@ using System.IO;
 using System.Linq;
 using System.Windows.Forms;
 using DevExpress.Utils;
+using DevExpress.XtraEditors.Repository;
 using DevExpress.XtraGrid.Columns;
 using DevExpress.XtraGrid.Views.Base;
 using NPOI.SS.UserModel;
@@ -119,6 +120,7 @@ namespace DevExpress.XtraGrid.Views.Grid
                 box.CellValueNeeded += (s, e) => e.Value = e.RowIndex < this.Offset ? Column(box, e.ColumnIndex).FilterText : Text(this.rows[e.RowIndex - this.Offset], Column(box, e.ColumnIndex));
                 box.CellValuePushed += (s, e) => this.CellPushed(Column(box, e.ColumnIndex), e.RowIndex, e.Value);
                 box.CellBeginEdit += (s, e) => e.Cancel = !this.CanEdit(Column(box, e.ColumnIndex), e.RowIndex);
+                box.CellPainting += (s, e) => this.PaintImage(box, e);
                 box.CurrentCellChanged += (s, e) => this.CheckFocus();
                 box.ColumnWidthChanged += (s, e) =>
                 {
@@ -303,6 +305,25 @@ namespace DevExpress.XtraGrid.Views.Grid
             {
                 this.rows[rowIndex - this.Offset][column.FieldName] = value ?? DBNull.Value;
             }
+        }
+
+        /// <summary>A data cell edited by an image combo draws its entry's image before the description.</summary>
+        private void PaintImage(DataGridView box, DataGridViewCellPaintingEventArgs e)
+        {
+            GridColumn column = e.RowIndex < this.Offset || e.ColumnIndex < 0 ? null : Column(box, e.ColumnIndex);
+            Image image = (column?.ColumnEdit as RepositoryItemImageComboBox)?.GetImage(Value(this.rows[e.RowIndex - this.Offset], column));
+            if (image == null)
+            {
+                return;
+            }
+
+            Rectangle bounds = e.CellBounds;
+            bool selected = (e.State & DataGridViewElementStates.Selected) != 0;
+            e.Paint(e.ClipBounds, DataGridViewPaintParts.All & ~DataGridViewPaintParts.ContentForeground);
+            e.Graphics.DrawImage(image, bounds.X + 2, bounds.Y + (bounds.Height - image.Height) / 2, image.Width, image.Height);
+            Rectangle text = new Rectangle(bounds.X + image.Width + 4, bounds.Y, Math.Max(bounds.Width - image.Width - 4, 0), bounds.Height);
+            TextRenderer.DrawText(e.Graphics, Convert.ToString(e.FormattedValue), e.CellStyle.Font, text, selected ? e.CellStyle.SelectionForeColor : e.CellStyle.ForeColor, TextFormatFlags.VerticalCenter | TextFormatFlags.EndEllipsis);
+            e.Handled = true;
         }
 
         private bool CanEdit(GridColumn column, int rowIndex)

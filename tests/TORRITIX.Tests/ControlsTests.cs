@@ -1,9 +1,14 @@
 using System;
+using System.ComponentModel;
 using System.Data;
 using System.Drawing;
 using System.Linq;
 using System.Windows.Forms;
+using DevExpress.XtraBars;
 using DevExpress.XtraEditors.Controls;
+using DevExpress.XtraGrid;
+using DevExpress.XtraGrid.Columns;
+using DevExpress.XtraGrid.Views.Grid;
 using TORRITIX.Controls;
 using TORRITIX.Controls.Repository;
 using Xunit;
@@ -102,6 +107,22 @@ namespace TORRITIX.Tests
             Assert.Equal("2024-03", restored.CurrentValueString);
             Assert.Equal("okres-faktur", restored.GetLayoutName());
             Assert.Throws<ArgumentOutOfRangeException>(() => restored.CurrentValueString = "2024");
+
+            // On a bar the month is picked in a date editor limited to the control's range.
+            Form form = new Form();
+            BarManager manager = new BarManager(new Container()) { Form = form };
+            Bar bar = new Bar();
+            manager.Bars.Add(bar);
+            BarPeriodControl picked = new BarPeriodControl { MinValue = new DateTime(2024, 1, 1), MaxValue = new DateTime(2024, 12, 1), CurrentValueString = "2024-02" };
+            bar.AddItem(picked);
+            manager.EndInit();
+            form.Show();
+            DateTimePicker picker = (DateTimePicker)form.Controls.OfType<ToolStrip>().Single().Items.OfType<ToolStripControlHost>().Single().Control;
+            Assert.Equal(new DateTime(2024, 2, 1).ToString("y"), picker.Text);
+            picker.Value = new DateTime(2024, 5, 1);
+            Assert.Equal("2024-05", picked.CurrentValueString);
+            Assert.Throws<ArgumentOutOfRangeException>(() => picker.Value = new DateTime(2025, 1, 1));
+            form.Close();
         }
 
         [Fact]
@@ -176,6 +197,26 @@ namespace TORRITIX.Tests
             colors.Data = Table(Color.Green.ToArgb(), "Zielony");
             Assert.Equal("Zielony", colors.GetDisplayText(Color.Green.ToArgb()));
             Assert.Equal(new Size(32, 12), ((ImageList)colors.SmallImages).ImageSize);
+
+            // A grid column edited by it shows each row's swatch before the name.
+            colors.Data = Table(Color.Green.ToArgb(), "Zielony", Color.Red.ToArgb(), "Czerwony");
+            GridView view = new GridView();
+            GridControl grid = new GridControl { Dock = DockStyle.Fill, MainView = view };
+            GridColumn column = view.Columns.Add();
+            column.FieldName = "value";
+            column.ColumnEdit = colors;
+            column.Visible = true;
+            grid.DataSource = Table(Color.Green.ToArgb(), "", Color.Red.ToArgb(), "");
+            Form form = new Form();
+            form.Controls.Add(grid);
+            form.Show();
+            DataGridView box = (DataGridView)grid.Controls[0];
+            Bitmap shot = new Bitmap(box.Width, box.Height);
+            box.DrawToBitmap(shot, new Rectangle(Point.Empty, box.Size));
+            Rectangle[] cells = { box.GetCellDisplayRectangle(0, 0, false), box.GetCellDisplayRectangle(0, 1, false) };
+            form.Close();
+            Assert.Equal(Color.Green.ToArgb(), shot.GetPixel(cells[0].X + 10, cells[0].Y + cells[0].Height / 2).ToArgb());
+            Assert.Equal(Color.Red.ToArgb(), shot.GetPixel(cells[1].X + 10, cells[1].Y + cells[1].Height / 2).ToArgb());
         }
 
         [Fact]
