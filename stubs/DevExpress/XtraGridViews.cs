@@ -1,7 +1,7 @@
 // Stand-in for DevExpress (not served by any registry): the XtraGrid views as TORRITIX uses them.
 // GridView shows the rows of its GridControl's DataTable in the visible columns, with an auto-filter
-// row, image combo entries with their images, focus, selection, row handles (data rows from 0), exports (csv, xls / xlsx) and a column layout
-// saved as XML, both through TableExport.
+// row, image combo entries with their images, focus, selection, row handles (data rows from 0),
+// exports (csv, xls / xlsx) and a column layout saved as XML, both through TableExport.
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
