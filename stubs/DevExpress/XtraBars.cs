@@ -319,22 +319,28 @@ namespace DevExpress.XtraBars
                 string format = date.DisplayFormat.FormatString;
                 var picker = new DateTimePicker { Format = DateTimePickerFormat.Custom };
                 picker.CustomFormat = format.Length == 1 ? CultureInfo.CurrentCulture.DateTimeFormat.GetAllDateTimePatterns(format[0])[0] : format;
-                picker.ValueChanged += (s, e) => { if (!updating) EditValue = picker.Value; };
+                picker.ValueChanged += (s, e) => { if (!updating) EditValue = Clamp(date, picker.Value); };
                 return new ToolStripControlHost(picker);
             }
             return new ToolStripLabel();
+        }
+
+        /// <summary>The date, or the nearest end of the editor's range where it is set.</summary>
+        private static DateTime Clamp(RepositoryItemDateEdit date, DateTime value)
+        {
+            if (date.MinValue != default(DateTime) && value < date.MinValue) return date.MinValue;
+            if (date.MaxValue != default(DateTime) && value > date.MaxValue) return date.MaxValue;
+            return value;
         }
 
         internal override void Update(ToolStripItem tsi)
         {
             if (tsi is ToolStripControlHost host && host.Control is DateTimePicker picker)
             {
-                // The range where it is set; a value outside it is kept, not shown
-                var date = (RepositoryItemDateEdit)Edit;
+                // The range is kept here, not in the picker, whose calendar arrows throw past it under
+                // Mono; a value set outside it is kept, not shown
                 updating = true;
-                if (date.MinValue != default(DateTime)) picker.MinDate = date.MinValue;
-                if (date.MaxValue != default(DateTime)) picker.MaxDate = date.MaxValue;
-                if (editValue is DateTime value && value >= picker.MinDate && value <= picker.MaxDate) picker.Value = value;
+                if (editValue is DateTime value && Clamp((RepositoryItemDateEdit)Edit, value) == value) picker.Value = value;
                 picker.Enabled = Enabled;
                 updating = false;
                 return;

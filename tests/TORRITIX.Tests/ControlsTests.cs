@@ -121,7 +121,12 @@ namespace TORRITIX.Tests
             Assert.Equal(new DateTime(2024, 2, 1).ToString("y"), picker.Text);
             picker.Value = new DateTime(2024, 5, 1);
             Assert.Equal("2024-05", picked.CurrentValueString);
-            Assert.Throws<ArgumentOutOfRangeException>(() => picker.Value = new DateTime(2025, 1, 1));
+            // The calendar's arrows step past the range; the pick stops at its nearest end.
+            picker.Value = new DateTime(2024, 12, 15);
+            Assert.Equal("2024-12", picked.CurrentValueString);
+            Assert.Equal(new DateTime(2024, 12, 1), picker.Value);
+            picker.Value = new DateTime(2023, 12, 15);
+            Assert.Equal("2024-01", picked.CurrentValueString);
             form.Close();
         }
 
