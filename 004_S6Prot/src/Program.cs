@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Configuration;
 using System.Diagnostics;
 using System.IO;
 using System.IO.Compression;
@@ -66,6 +67,11 @@ namespace S6Prot
                             {
                                 StartProcess(Params["ret"], m);
                             }
+                        }
+                        else
+                        {
+                            // The data saved to tmp just before goes back into the emptied folder.
+                            RestoreData(Params["tmp"], Params["db_dir"]);
                         }
                     }
                     break;
@@ -157,7 +163,7 @@ namespace S6Prot
                 var name = Path.GetFileName(arch);
                 var req = (System.Net.FtpWebRequest)System.Net.WebRequest.Create(string.Format("ftp://diag.example/{0}", name));
                 req.Method = System.Net.WebRequestMethods.Ftp.UploadFile;
-                req.Credentials = new System.Net.NetworkCredential("FTP_USER_PLACEHOLDER", "FTP_PASSWORD_PLACEHOLDER");
+                req.Credentials = new System.Net.NetworkCredential(ConfigurationManager.AppSettings["DiagnosticsFtpUser"], ConfigurationManager.AppSettings["DiagnosticsFtpPassword"]);
                 req.Timeout = 2000;
 
                 using (FileStream arc = File.Open(arch, FileMode.Open, FileAccess.Read))

@@ -1,4 +1,5 @@
 using System;
+using System.Configuration;
 using System.Net;
 using System.IO;
 using System.Reflection;
@@ -34,7 +35,7 @@ namespace S6Prot
 
                 var req = (FtpWebRequest)WebRequest.Create(string.Format("ftp://diag.example/{0}.xml", guid));
                 req.Method = WebRequestMethods.Ftp.UploadFile;
-                req.Credentials = new NetworkCredential("FTP_USER_PLACEHOLDER", "FTP_PASSWORD_PLACEHOLDER");
+                req.Credentials = new NetworkCredential(ConfigurationManager.AppSettings["DiagnosticsFtpUser"], ConfigurationManager.AppSettings["DiagnosticsFtpPassword"]);
                 req.Timeout = 2000;
 
                 using (var stream = req.GetRequestStream())

@@ -66,6 +66,9 @@ namespace TORRITIX.Tests
             Assert.StartsWith("<ROOT", File.ReadAllText(report));
             Assert.Contains("<EXCEPTION><MESSAGE>", File.ReadAllText(report));
             File.Delete(report);
+            // The data saved to tmp goes back into the folder.
+            Assert.Equal("program", File.ReadAllText(Path.Combine(db, "program.db")));
+            Assert.Equal("partners", File.ReadAllText(Path.Combine(db, "partners.db")));
         }
 
         [Fact]
