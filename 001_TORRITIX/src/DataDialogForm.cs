@@ -97,6 +97,7 @@ namespace TORRITIX
             catch (Exception ex)
             {
                 ShowError(ex, conn, comm);
+                conn?.Close();
                 return false;
             }
             return true;

@@ -1,3 +1,5 @@
+using System;
+using System.Diagnostics;
 using System.Drawing;
 using System.IO;
 using System.Reflection;
@@ -27,11 +29,17 @@ namespace TORRITIX.Tests
             Assert.Equal("A1", main.MainGridView.GetDataRow(main.MainGridView.FocusedRowHandle)["item_code"]);
 
             dlg = AddItem(main, "A1");
+            // Connections dropped before are finalised first; the refused save must not hold the file.
+            GC.Collect();
+            GC.WaitForPendingFinalizers();
+            int open = OpenHandles(Path.Combine(app.DataDirectory, "mainitems.db"));
             Ui.Find<SimpleButton>(dlg, "buttonOK").PerformClick();
             Assert.False(dlg.IsDisposed);
+            Assert.Equal(open, OpenHandles(Path.Combine(app.DataDirectory, "mainitems.db")));
             Assert.EndsWith("o tym kodzie już istnieje", ErrorText(dlg, Ui.Find<TextEdit>(dlg, "itemCode_ctrl")));
             Ui.Find<SimpleButton>(dlg, "buttonCancel").PerformClick();
             Assert.Equal(1L, Ui.Scalar(app, "mainitems", "select count(*) from mainitems"));
+
 
             Ui.Tool(main, "Edytuj właściwości pozycji").PerformClick();
             dlg = Ui.Open<MainitemForm>();
@@ -103,6 +111,15 @@ namespace TORRITIX.Tests
                 ((TextDialogForm)f).EditText = name;
                 f.DialogResult = DialogResult.OK;
             });
+        }
+
+        /// <summary>The handles to the file that the test process holds.</summary>
+        private static int OpenHandles(string file)
+        {
+            using (Process find = Process.Start(new ProcessStartInfo("find", "/proc/" + Process.GetCurrentProcess().Id + "/fd -lname " + file) { UseShellExecute = false, RedirectStandardOutput = true }))
+            {
+                return find.StandardOutput.ReadToEnd().Split(new[] { '\n' }, StringSplitOptions.RemoveEmptyEntries).Length;
+            }
         }
 
         private static string ErrorText(Form dlg, Control control)

@@ -21,6 +21,8 @@ namespace TORRITIX.Mainitems
     public class GroupsForm : TreeViewForm
     {
         private System.ComponentModel.IContainer components;
+        // The bold font of the first level, made at the first paint and kept for the next ones.
+        private Font boldFont;
 
         public GroupsForm( AppManager appMgr )
         {
@@ -139,7 +141,8 @@ namespace TORRITIX.Mainitems
         {
             if (e.Node.Level == 0)
             {
-                e.Appearance.Font = new Font(e.Appearance.Font.FontFamily, e.Appearance.Font.Size, FontStyle.Bold);
+                if (boldFont == null) boldFont = new Font(e.Appearance.Font.FontFamily, e.Appearance.Font.Size, FontStyle.Bold);
+                e.Appearance.Font = boldFont;
                 e.Appearance.DrawString(e.Cache, e.CellText, e.Bounds);
                 // Handled stops the default drawing, so the text must be drawn here with the bold
                 // font. Deeper levels keep the default drawing.

@@ -164,6 +164,12 @@ namespace TORRITIX.Mainitems
                 }
                     return false;
             }
+            finally
+            {
+                // Closed on every path, the constraint error and success included.
+                comm?.Dispose();
+                conn?.Close();
+            }
 
             return true;
         }
