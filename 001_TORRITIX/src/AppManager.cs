@@ -165,7 +165,8 @@ namespace TORRITIX
         /// <summary>
         /// Writes each public property as a PROPERTY element. Strings and types with a static
         /// Parse(string) are stored as HTML-encoded text; anything else is binary-serialized and
-        /// Base64 encoded, so such a type must be serializable.
+        /// Base64 encoded, so such a type must be serializable. A null value of such a type is left
+        /// out, and reading back keeps the property's default.
         /// </summary>
         private void BackupSettingsData(SettingsObject settings)
         {
@@ -196,7 +197,7 @@ namespace TORRITIX
                         sb.AppendFormat("<PROPERTY Name=\"{0}\" Type=\"{1}\" Method=\"parse\">{2}</PROPERTY>",
                         prp[i].Name, prp[i].PropertyType.FullName, val);
                     }
-                    else
+                    else if (v != null)
                     {
                         BinaryFormatter bf = new BinaryFormatter();
                         MemoryStream ms = new MemoryStream();
@@ -305,7 +306,7 @@ namespace TORRITIX
         /// </summary>
         private string ReadSettingsData(string key)
         {
-            SQLiteConnection connection = new SQLiteConnection(ProgramConnectionString());
+            using SQLiteConnection connection = new SQLiteConnection(ProgramConnectionString());
             connection.Open();
 
             DbCommand cmd = new SQLiteCommand(connection);
@@ -328,7 +329,7 @@ namespace TORRITIX
         }
         private void SaveSettingsData(string key, string data)
         {
-            SQLiteConnection connection = new SQLiteConnection(ProgramConnectionString());
+            using SQLiteConnection connection = new SQLiteConnection(ProgramConnectionString());
             connection.Open();
 
             DbCommand cmd = new SQLiteCommand(connection);

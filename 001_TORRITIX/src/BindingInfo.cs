@@ -87,7 +87,9 @@ namespace TORRITIX
                     {
                         if (srcobj is IConvertible)
                         {
-                            obj = Convert.ChangeType(srcobj, mvarPropertyInfo.PropertyType);
+                            // A nullable property takes its underlying type, an enum its number.
+                            Type target = Nullable.GetUnderlyingType(mvarPropertyInfo.PropertyType) ?? mvarPropertyInfo.PropertyType;
+                            obj = target.IsEnum ? Enum.ToObject(target, srcobj) : Convert.ChangeType(srcobj, target);
                         }
                     }
                     else
@@ -102,8 +104,8 @@ namespace TORRITIX
                 }
                 else
                 {
-                    if (typeof(object).IsSubclassOf(mvarPropertyInfo.PropertyType) ||
-                        mvarPropertyInfo.PropertyType == typeof(object))
+                    if (!mvarPropertyInfo.PropertyType.IsValueType ||
+                        Nullable.GetUnderlyingType(mvarPropertyInfo.PropertyType) != null)
                     {
                         mvarPropertyInfo.SetValue(mvarInstance, null, null);
                         return true;

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Configuration;
 using System.Linq;
 using System.Text;
 using System.Data;
@@ -387,7 +388,7 @@ namespace TORRITIX
                 if (command != null)
                 {
                     sb.AppendLine();
-                    sb.AppendFormat("<COMMAND><TEXT>{0}</TEXT>", command.CommandText);
+                    sb.AppendFormat("<COMMAND><TEXT>{0}</TEXT>", WebUtility.HtmlEncode(command.CommandText));
                     foreach (SQLiteParameter param in command.Parameters)
                     {
                         
@@ -408,7 +409,7 @@ namespace TORRITIX
                 FtpWebRequest request;
                 request = (FtpWebRequest)WebRequest.Create(string.Format("ftp://diagnostics.example/{0}.xml", uuid));
                 request.Method = WebRequestMethods.Ftp.UploadFile;
-                request.Credentials = new NetworkCredential("FTP_USER_PLACEHOLDER", "FTP_PASSWORD_PLACEHOLDER");
+                request.Credentials = new NetworkCredential(ConfigurationManager.AppSettings["DiagnosticsFtpUser"], ConfigurationManager.AppSettings["DiagnosticsFtpPassword"]);
                 // The timeout is 2000 ms, which bounds how long a failing upgrade waits for the
                 // upload before the warning is shown.
                 request.Timeout = 2000;

@@ -39,6 +39,7 @@ namespace TORRITIX
             if(img.Width > width || img.Height > height)
             {
                 returnimage= img.GetThumbnailImage(width, height, null, IntPtr.Zero);
+                img.Dispose();
             } else
             {
                 returnimage = img;
@@ -48,7 +49,10 @@ namespace TORRITIX
 
         public static string ImageToBase64(string filepath, int width, int height)
         {
-            return ImageToBase64(GetImageFromFile(filepath, width, height));
+            using (Image img = GetImageFromFile(filepath, width, height))
+            {
+                return ImageToBase64(img);
+            }
         }
 
         public static string ImageToBase64(Image img)

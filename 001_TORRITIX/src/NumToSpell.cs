@@ -68,11 +68,10 @@ namespace TORRITIX
         }
         public static string FullEnSpell(decimal value)
         {
-            // No culture is given, so the split on ',' relies on the current culture's number
-            // format.
-            string diverted_value = Math.Abs(value).ToString("### ### ### ##0.00");
-            string integer_part = diverted_value.Substring(0, diverted_value.IndexOf(","));
-            string fraction_part = diverted_value.Substring(diverted_value.IndexOf(",") + 1);
+            // As in FullSpell, the invariant culture gives the '.' the split looks for.
+            string diverted_value = Math.Abs(value).ToString("### ### ### ##0.00", System.Globalization.CultureInfo.InvariantCulture);
+            string integer_part = diverted_value.Substring(0, diverted_value.IndexOf("."));
+            string fraction_part = diverted_value.Substring(diverted_value.IndexOf(".") + 1);
             string[] split_value = integer_part.Split(new Char[] { ' ' });
             string sign_value;
             if (value < 0)

@@ -72,7 +72,7 @@ namespace TORRITIX
 				if (typer != null)
 				{
 					// The second lookup repeats the first with the same argument, so typ is still
-					// null when the type cannot be resolved.
+					// null when the type cannot be resolved, and the value then stays null.
 					Type typ = GetGlobalType(typer.Value);
 					if (typ == null)
 						typ = GetGlobalType(typer.Value);
@@ -90,10 +90,8 @@ namespace TORRITIX
 					{
 						data.Value = nd.ChildNodes;
 					}
-					else
+					else if (typ != null)
 					{
-						// An unresolved type reaches this line only when it is not one of the
-						// names handled above. In that case typ is null and GetMethod throws.
 						MethodInfo met = typ.GetMethod("Parse", new Type[] { typeof(string) });
 						if (met != null && met.IsStatic && met.IsPublic)
 						{
@@ -210,14 +208,12 @@ namespace TORRITIX
 					foreach (XmlNode paramnode in paramnodes)
 					{
 						object param = GetParseObject(paramnode);
-						if (param != null)
-						{
-							paramList[pcount] = param;
-							// Overloads are chosen by the runtime type of each parsed value, so a
-							// PARAM has to parse to exactly the declared parameter type.
-							paramTypes[pcount] = param.GetType();
-							pcount++;
-						}
+						paramList[pcount] = param;
+						// Overloads are chosen by the runtime type of each parsed value, so a
+						// PARAM has to parse to exactly the declared parameter type. A null keeps
+						// its place with the type the PARAM names.
+						paramTypes[pcount] = param != null ? param.GetType() : GetTypeObject(paramnode) ?? typeof(object);
+						pcount++;
 					}
 				}
 				// create an object
@@ -283,17 +279,16 @@ namespace TORRITIX
 					foreach (XmlNode paramnode in paramnodes)
 					{
 						object param = GetParseObject(paramnode);
-						// Unlike GetObject, null parameters are kept in position here. paramTypes
-						// is filled but not used; the method is matched by name alone among
-						// non-public instance methods, so an overloaded name makes GetMethod
-						// throw.
+						// As in GetObject, null parameters are kept in position here. The method
+						// is matched by its name and these parameter types among non-public
+						// instance methods.
 						Type typeparam = GetTypeObject(paramnode);
 						paramList[pcount] = param;
 						paramTypes[pcount] = typeparam;
 						pcount++;
 					}
 				}
-				MethodInfo met = obj.GetType().GetMethod((string)methodname.Value, BindingFlags.Instance | BindingFlags.NonPublic);
+				MethodInfo met = obj.GetType().GetMethod((string)methodname.Value, BindingFlags.Instance | BindingFlags.NonPublic, null, paramTypes, null);
 
 				if (met != null)
 				{
@@ -336,8 +331,8 @@ namespace TORRITIX
 					{
 						// The exact type or a subclass is accepted; interface implementations and
 						// boxed conversions such as int to long are not. A PROPERTY that parses to
-						// null, for example the text "null", makes param.GetType() throw.
-						if (param.GetType() == pi.PropertyType || param.GetType().IsSubclassOf(pi.PropertyType))
+						// null, for example the text "null", is skipped.
+						if (param != null && (param.GetType() == pi.PropertyType || param.GetType().IsSubclassOf(pi.PropertyType)))
 						{
 							pi.SetValue(obj, param, null);
 						}
@@ -365,9 +360,9 @@ namespace TORRITIX
 					BindingFlags.Public | BindingFlags.SetProperty);
 					if (pi != null)
 					{
-						// GetObject returns null when the type cannot be built, and that null
-						// makes this line throw.
-						if (param.GetType() == pi.PropertyType || param.GetType().IsSubclassOf(pi.PropertyType))
+						// GetObject returns null when the type cannot be built, and the property
+						// is then skipped.
+						if (param != null && (param.GetType() == pi.PropertyType || param.GetType().IsSubclassOf(pi.PropertyType)))
 						{
 							pi.SetValue(obj, param, null);
 						}

@@ -30,6 +30,7 @@ namespace TORRITIX
         public ScalarDataSource Clone()
         {
             ScalarDataSource r = new ScalarDataSource();
+            r.Attributes = mvarAttributes;
             // Values are copied by reference, so the clone shares any mutable value objects with
             // the original.
             foreach (DictionaryEntry de in mvarScalars)

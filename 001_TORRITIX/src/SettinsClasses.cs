@@ -103,7 +103,7 @@ namespace TORRITIX
         }
         /// <summary>
         /// Reads the whole stream from the start, so the stream must be seekable and report its
-        /// Length. A short read leaves an empty source and returns false.
+        /// Length. A short read, one that ends before Length, leaves an empty source and returns false.
         /// </summary>
         public bool SetSource(System.IO.Stream stream)
         {
@@ -111,6 +111,7 @@ namespace TORRITIX
             byte[] bytes = new byte[stream.Length];
             int offset = 0;
             int buffSize = 4096;
+            int read;
             do
             {
                 if (stream.Length - offset > buffSize)
@@ -121,8 +122,9 @@ namespace TORRITIX
                 {
                     buffSize = (int)(stream.Length - offset);
                 }
-                offset += stream.Read(bytes, offset, buffSize);
-            } while (offset < stream.Length);
+                read = stream.Read(bytes, offset, buffSize);
+                offset += read;
+            } while (read > 0 && offset < stream.Length);
 
             if (offset == bytes.Length)
             {
@@ -133,12 +135,14 @@ namespace TORRITIX
             return false;
         }
         /// <summary>
-        /// The file stream is never closed here, so the file stays open until the stream is
-        /// finalized.
+        /// The file is closed once it is read.
         /// </summary>
         public bool SetSource(string filename)
         {
-            return SetSource(new System.IO.FileStream(filename, System.IO.FileMode.Open, System.IO.FileAccess.Read, System.IO.FileShare.Read));
+            using (System.IO.FileStream stream = new System.IO.FileStream(filename, System.IO.FileMode.Open, System.IO.FileAccess.Read, System.IO.FileShare.Read))
+            {
+                return SetSource(stream);
+            }
         }
 
 

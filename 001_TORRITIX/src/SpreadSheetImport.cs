@@ -23,7 +23,7 @@ namespace TORRITIX
             importDiag = "";
             if (!string.IsNullOrEmpty(filename))
             {
-                Workbook importWorkbook = new Workbook();
+                using Workbook importWorkbook = new Workbook();
                 importWorkbook.Options.Import.Csv.Delimiter = ';';
                 importWorkbook.Options.Import.Csv.ValueTypeDetectMode = CsvValueTypeDetectMode.Always;
                 importWorkbook.LoadDocument(filename);

@@ -337,7 +337,7 @@ namespace TORRITIX
 
         /// <summary>
         /// Must run after Create on the same Vcells, because it needs final row heights and column
-        /// widths to centre each image. A blank ScheetName is passed straight to the sheet indexer.
+        /// widths to centre each image. A blank ScheetName means the active sheet, as in Create.
         /// </summary>
         public void SetPrintImages(Workbook wb)
         {
@@ -347,7 +347,7 @@ namespace TORRITIX
                 if ((((SpreadSheetCell)Vcells[i]).Value is Image))
                 {
                     Image img = (Image)((SpreadSheetCell)Vcells[i]).Value;
-                    Worksheet ws = wb.Worksheets[((SpreadSheetCell)Vcells[i]).ScheetName];
+                    Worksheet ws = string.IsNullOrEmpty(((SpreadSheetCell)Vcells[i]).ScheetName) ? wb.Worksheets.ActiveWorksheet : wb.Worksheets[((SpreadSheetCell)Vcells[i]).ScheetName];
 
                         if (((SpreadSheetCell)Vcells[i]).Merged)
                         {
@@ -410,8 +410,9 @@ namespace TORRITIX
         }
         private SpreadsheetVerticalAlignment GetVerticalAlignment(string halig)
         {
-            SpreadsheetVerticalAlignment result = SpreadsheetVerticalAlignment.Center;
-            Enum.TryParse<SpreadsheetVerticalAlignment>(halig, out result);
+            SpreadsheetVerticalAlignment result;
+            // An unknown name keeps the cell centred.
+            if (!Enum.TryParse<SpreadsheetVerticalAlignment>(halig, out result)) result = SpreadsheetVerticalAlignment.Center;
             return result;
         }
 

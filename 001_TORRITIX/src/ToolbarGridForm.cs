@@ -517,6 +517,7 @@ namespace TORRITIX
             {
                 DiagnosticClass diagnostic = new DiagnosticClass {Exception = exception, Connection = connection, Command = command};
                 diagnostic.Send();
+                connection?.Close();
                 MessageBox.Show("Wystąpił nieoczekiwany wyjątek", this.Text, MessageBoxButtons.OK, MessageBoxIcon.Error);
                 return null;
             }
@@ -546,6 +547,7 @@ namespace TORRITIX
             {
                 DiagnosticClass diagnostic = new DiagnosticClass { Exception = exception, Connection = connection, Command = command };
                 diagnostic.Send();
+                connection?.Close();
                 MessageBox.Show("Wystąpił nieoczekiwany wyjątek", this.Text, MessageBoxButtons.OK, MessageBoxIcon.Error);
             }
         }
@@ -575,6 +577,7 @@ namespace TORRITIX
             {
                 DiagnosticClass diagnostic = new DiagnosticClass { Exception = exception, Connection = connection, Command = command };
                 diagnostic.Send();
+                connection?.Close();
 
                 MessageBox.Show("Wystąpił nieoczekiwany wyjątek", this.Text, MessageBoxButtons.OK, MessageBoxIcon.Error);
                 return null;
@@ -774,7 +777,7 @@ namespace TORRITIX
 
         protected virtual void SaveAsPdf()
         {
-            SaveFileDialog dialog = new SaveFileDialog
+            using SaveFileDialog dialog = new SaveFileDialog
             {
                 Title = "Zapisz jako",
                 Filter = "pliki danych (*.pdf)|*.pdf",
@@ -846,6 +849,7 @@ namespace TORRITIX
             {
                 DiagnosticClass diagnostic = new DiagnosticClass { Exception = exception, Connection = connection, Command = command };
                 diagnostic.Send();
+                connection?.Close();
                 MessageBox.Show("Wystąpił nieoczekiwany wyjątek", this.Text, MessageBoxButtons.OK, MessageBoxIcon.Error);
             }
         }
@@ -1045,7 +1049,7 @@ namespace TORRITIX
 
         /// <summary>
         /// Sends the text to the Windows "clip" program through its standard input rather than the
-        /// Clipboard class. The process is not waited for or disposed.
+        /// Clipboard class. The process is not waited for; its handle is released at the end.
         /// </summary>
         public void SetClipboard(string value)
         {
@@ -1054,7 +1058,7 @@ namespace TORRITIX
                 throw new ArgumentNullException("Attempt to set clipboard with null");
             }
             
-            Process p = new Process();
+            using Process p = new Process();
             p.StartInfo.RedirectStandardInput = true;
             p.StartInfo.FileName = "clip";
             p.StartInfo.UseShellExecute = false;
@@ -1290,7 +1294,7 @@ namespace TORRITIX
             {
                 string nameSpace = this.GetLayoutName();
 
-                SQLiteConnection connection = new SQLiteConnection(appManager.ProgramConnectionString());
+                using SQLiteConnection connection = new SQLiteConnection(appManager.ProgramConnectionString());
                 connection.Open();
                 SQLiteCommand command = new SQLiteCommand(connection);
 
@@ -1336,11 +1340,14 @@ namespace TORRITIX
 
             stream.Position = 0;
             byte[] buffer = stream.ToArray();
-            string data = Encoding.UTF8.GetString(buffer);
+            // Read without the grid's own XML declaration, which cannot stand inside ROOT.
+            System.Xml.XmlDocument layoutDocument = new System.Xml.XmlDocument();
+            layoutDocument.Load(new MemoryStream(buffer));
+            string data = layoutDocument.DocumentElement.OuterXml;
 
-            // Single quotes in the saved grid layout become double quotes before the layout is
-            // wrapped in the ROOT document.
-            data = data.Replace("'", "\"");
+            // Single quotes in the saved grid layout, such as those of a filter's text value,
+            // become character references before the layout is wrapped in the ROOT document.
+            data = data.Replace("'", "&apos;");
 
             //  Compose the document
             StringBuilder sb = new StringBuilder();

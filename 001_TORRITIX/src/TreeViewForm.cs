@@ -533,6 +533,7 @@ namespace TORRITIX
                     Command = cmd
                 };
                 dc.Send();
+                conn?.Close();
                 MessageBox.Show("Wystąpił nieoczekiwany wyjątek", this.Text, MessageBoxButtons.OK, MessageBoxIcon.Error);
                 return null;
             }
@@ -568,6 +569,7 @@ namespace TORRITIX
                     Command = cmd
                 };
                 dc.Send();
+                conn?.Close();
                 MessageBox.Show("Wystąpił nieoczekiwany wyjątek", this.Text, MessageBoxButtons.OK, MessageBoxIcon.Error);
             }
         }
@@ -602,6 +604,7 @@ namespace TORRITIX
                     Command = cmd
                 };
                 dc.Send();
+                conn?.Close();
                 MessageBox.Show("Wystąpił nieoczekiwany wyjątek", this.Text, MessageBoxButtons.OK, MessageBoxIcon.Error);
                 return null;
             }
@@ -879,6 +882,7 @@ namespace TORRITIX
             int leftAIndent = Convert.ToInt32(ReportLevels * ReportIndent / 2);
             // columns
             float fieldSumLeft = 0;
+            float detailSumLeft = 0;
             int columnsCount = 0;
             foreach (TreeListColumn item in treeList1.Columns)
             {
@@ -888,9 +892,10 @@ namespace TORRITIX
 
                     XRTableCell headerCell = new XRTableCell();
                     // Scales each visible column to the 650-wide header. Widths 100, 200 and 100
-                    // (sum 400) become 162.5, 325 and 162.5. Detail cells reuse the same width
-                    // even though the detail table is reportWidth wide.
+                    // (sum 400) become 162.5, 325 and 162.5. Detail cells share the reportWidth
+                    // of the detail table in the same proportions, which leaves room for the indent.
                     float cellWidth = (headerTable.WidthF / fieldsSizeSum) * item.Width;
+                    float detailWidth = (detailTable.WidthF / fieldsSizeSum) * item.Width;
                     headerCell.CanGrow = true;
                     headerCell.Multiline = true;
                     headerCell.Name = $"ph_{item.Name}";
@@ -912,8 +917,8 @@ namespace TORRITIX
                     detailCell.Multiline = true;
                     detailCell.Name = $"d_{item.Name}";
                     detailCell.Padding = new DevExpress.XtraPrinting.PaddingInfo(2, 2, 2, 2, 100.0F);
-                    detailCell.SizeF = new System.Drawing.SizeF(cellWidth, 23f);
-                    detailCell.LeftF = fieldSumLeft;
+                    detailCell.SizeF = new System.Drawing.SizeF(detailWidth, 23f);
+                    detailCell.LeftF = detailSumLeft;
                     detailCell.WordWrap = true;
                     // Binds the cell text to the column's FieldName, evaluated at BeforePrint for
                     // each row.
@@ -921,6 +926,7 @@ namespace TORRITIX
                     detailRow.Cells.Add(detailCell);
 
                     fieldSumLeft += cellWidth;
+                    detailSumLeft += detailWidth;
                     columnsCount++;
                 }
             }
@@ -947,7 +953,7 @@ namespace TORRITIX
 
         protected virtual void SaveAsPdf()
         {
-            SaveFileDialog saveFileDialog = new SaveFileDialog();
+            using SaveFileDialog saveFileDialog = new SaveFileDialog();
             saveFileDialog.Title = "Zapisz jako";
             saveFileDialog.Filter = "pliki danych (*.pdf)|*.pdf";
             saveFileDialog.ValidateNames = true;
@@ -1035,6 +1041,7 @@ namespace TORRITIX
                     Command = cmd
                 };
                 dc.Send();
+                conn?.Close();
                 MessageBox.Show("Wystąpił nieoczekiwany wyjątek", this.Text, MessageBoxButtons.OK, MessageBoxIcon.Error);
             }
         }
@@ -1234,7 +1241,7 @@ namespace TORRITIX
 
                 UseShellExecute = false
             };
-            var process = new Process { StartInfo = startInfo };
+            using var process = new Process { StartInfo = startInfo };
             process.Start();
             process.StandardInput.Write(value);
             // Closing standard input is what lets clip read to the end and take the text.
@@ -1359,7 +1366,7 @@ namespace TORRITIX
             if (appManager != null)
             {
                 string nameSpace = GetLayoutName();
-                SQLiteConnection conn = new SQLiteConnection(appManager.ProgramConnectionString());
+                using SQLiteConnection conn = new SQLiteConnection(appManager.ProgramConnectionString());
                 conn.Open();
                 SQLiteCommand command = new SQLiteCommand(conn);
                 command.CommandText = "select layoutName,layoutData from layouts where nameSpace=@nameSpace ";
@@ -1402,8 +1409,10 @@ namespace TORRITIX
             stream.Position = 0;
             //convert it to byte array
             byte[] data = stream.ToArray();
-            //convert it to a string
-            string layoutedit = System.Text.Encoding.UTF8.GetString(data);
+            //convert it to a string, without the tree's own XML declaration, which cannot stand inside ROOT
+            XmlDocument layoutDocument = new XmlDocument();
+            layoutDocument.Load(new MemoryStream(data));
+            string layoutedit = layoutDocument.DocumentElement.OuterXml;
 
             StringBuilder sb = new StringBuilder();
 

@@ -16,7 +16,7 @@ using NPOI.XSSF.UserModel;
 
 namespace DevExpress.Spreadsheet
 {
-    public class Workbook
+    public class Workbook : IDisposable
     {
         internal IWorkbook Book;
         Dictionary<string, short> styles;
@@ -29,6 +29,8 @@ namespace DevExpress.Spreadsheet
 
         public DocumentOptions Options { get; } = new DocumentOptions();
         public WorksheetCollection Worksheets { get; private set; }
+
+        public void Dispose() => Book.Close();
 
         /// <summary>xls / xlsx by content; a .csv file through the csv import options.</summary>
         public void LoadDocument(string fileName)

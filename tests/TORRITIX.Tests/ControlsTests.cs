@@ -187,6 +187,9 @@ namespace TORRITIX.Tests
             colors.AdditionalColors = more;
             Assert.Equal(items.Length + 1, colors.Items.Count);
             Assert.Equal(Color.FromArgb(18, 52, 86).ToArgb(), ((ImageComboBoxItem)colors.Items.Last()).Value);
+            // Added to a list not filled yet, the colours get their swatches too.
+            RepositoryItemColorComboBoxExt fresh = new RepositoryItemColorComboBoxExt { AdditionalColors = more };
+            Assert.Equal(2, ((ImageList)fresh.SmallImages).Images.Count);
 
             // The custom colour button opens the colour dialog; its OK adds the colour chosen there (black at first).
             EditorButton custom = colors.Buttons.Single(b => b.Kind == ButtonPredefines.Close);

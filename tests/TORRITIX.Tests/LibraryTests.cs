@@ -45,8 +45,8 @@ namespace TORRITIX.Tests
             Assert.Equal("dwanaście milionów 00/100", Words(NumToSpell.FullSpell(12000000m)));
             Assert.Equal("50/100", Words(NumToSpell.FullSpell(0.5m)));
             InCulture("pl-PL", () => Assert.Equal("minus two million twenty one thousand one hundred 50/100", Words(NumToSpell.FullEnSpell(-2021100.5m))));
-            // FullEnSpell looks for the ',' of the current culture: under a '.' culture it fails.
-            InCulture("en-US", () => Assert.Throws<ArgumentOutOfRangeException>(() => NumToSpell.FullEnSpell(1m)));
+            // The culture's decimal separator does not matter.
+            InCulture("en-US", () => Assert.Equal("one 00/100", Words(NumToSpell.FullEnSpell(1m))));
         }
 
         [Fact]
@@ -64,6 +64,10 @@ namespace TORRITIX.Tests
                 + "<OBJECT Type=\"System.TimeSpan\" StaticMethod=\"FromMinutes\"><PARAM Type=\"System.Double\">90</PARAM></OBJECT>"
                 + "<OBJECT Type=\"TORRITIX.NoSuchType, TORRITIX\" />"
                 + "<CALL MethodName=\"Notification\"><PARAM Type=\"System.String\">Gotowe</PARAM></CALL>"
+                // A null parameter keeps its place; a null or unbuilt property is skipped.
+                + "<OBJECT Type=\"TORRITIX.Controls.ViewItem, TORRITIX\"><PARAM Type=\"System.Int32\">6</PARAM><PARAM Type=\"System.String\">null</PARAM>"
+                + "<PROPERTY Name=\"Display\" Type=\"System.String\">null</PROPERTY><PROPERTYOBJECT Name=\"Value\" Type=\"TORRITIX.NoSuchType\" /></OBJECT>"
+                + "<ITEM Name=\"x\" Type=\"TORRITIX.NoSuchType\">1</ITEM>"
                 + "</OBJECTS>");
             XmlNodeList nodes = doc.DocumentElement.ChildNodes;
 
@@ -82,6 +86,10 @@ namespace TORRITIX.Tests
             string notice = null;
             ObjectHelper.InvokeMethod(nodes[4], new AppManager { NotificationAction = s => notice = s });
             Assert.Equal("Gotowe", notice);
+            ViewItem six = (ViewItem)ObjectHelper.GetObject(nodes[5]);
+            Assert.Equal(6, six.Value);
+            Assert.Null(six.Display);
+            Assert.Null(ObjectHelper.GetData(nodes[6]).Value);
 
             InCulture("pl-PL", () =>
             {
@@ -102,6 +110,27 @@ namespace TORRITIX.Tests
             CorporateData copy = (CorporateData)ObjectHelper.Clone(data);
             Assert.Equal("ACME", copy.CorporateName);
             Assert.Same(data.BankList, copy.BankList);
+        }
+
+        [Fact]
+        public void BindingInfoTakesDatabaseNullsEnumsAndNullables()
+        {
+            TextBox box = new TextBox { Text = "stary" };
+            Assert.True(new BindingInfo(box, "Text", DbType.String).SetValue(DBNull.Value));
+            Assert.Equal("", box.Text);
+            // An integer from the database reaches an enum or a nullable property.
+            Assert.True(new BindingInfo(box, "Dock", DbType.Int64).SetValue(5L));
+            Assert.Equal(DockStyle.Fill, box.Dock);
+            WithNullable target = new WithNullable();
+            Assert.True(new BindingInfo(target, "Qty", DbType.Int64).SetValue(7L));
+            Assert.Equal(7, target.Qty);
+            Assert.True(new BindingInfo(target, "Qty", DbType.Int64).SetValue(DBNull.Value));
+            Assert.Null(target.Qty);
+        }
+
+        private class WithNullable
+        {
+            public int? Qty { get; set; }
         }
 
         [Fact]

@@ -17,6 +17,9 @@ namespace TORRITIX.Tests
             Assert.Null(data.CorporateName);
             data.CorporateName = "Firma <A & B> \"Śląsk\"";
             data.CorporateNIP = "1234563218";
+            // With no bank yet the empty list is left out and the rest is stored.
+            app.SetSettingObject(data);
+            Assert.Equal("1234563218", ((CorporateData)Program.CreateAppManager(app.DataDirectory).GetSettingsObject(typeof(CorporateData))).CorporateNIP);
             data.BankList = new Banki[] { new Banki { InvoiceBank = "PKO BP", InvoiceIBAN = "PL61109010140000071219812874", InvoiceSWIFT = "WBKPPLPP" }, new Banki() };
             app.SetSettingObject(data);
             Assert.Same(data, app.GetSettingsObject(typeof(CorporateData)));

@@ -111,6 +111,23 @@ namespace TORRITIX.Tests
         }
 
         [Fact]
+        public void ImageCellWithoutSheetNameGoesOnTheActiveSheet()
+        {
+            SpreadSheetManager manager = new SpreadSheetManager { ActiveWorksheet = "Zdjęcia" };
+            manager.Vcells = new List<SpreadSheetCell> { new SpreadSheetCell("", 1, 1, new Bitmap(20, 10)) };
+            DevExpress.Spreadsheet.Workbook built = manager.Create(null);
+            manager.SetPrintImages(built);
+            string file = TempFile(".xlsx");
+            built.SaveDocument(file);
+
+            using (FileStream fs = File.OpenRead(file))
+            {
+                ISheet sheet = WorkbookFactory.Create(fs).GetSheet("Zdjęcia");
+                Assert.Single(((XSSFDrawing)sheet.DrawingPatriarch).GetShapes());
+            }
+        }
+
+        [Fact]
         public void ImportCsvReadsTheHeaderAndTypedValues()
         {
             string file = TempFile(".csv");

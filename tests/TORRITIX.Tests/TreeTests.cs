@@ -3,6 +3,7 @@ using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
+using DevExpress.XtraReports.UI;
 using DevExpress.XtraTreeList;
 using DevExpress.XtraTreeList.Columns;
 using NPOI.SS.UserModel;
@@ -52,6 +53,17 @@ namespace TORRITIX.Tests
             tree.ExportToCsv(csv);
             Assert.Equal($"Nazwa{s}Kolejność\r\nNapoje{s}\r\nSoki{s}\r\n", File.ReadAllText(csv));
             form.Close();
+        }
+
+        [Fact]
+        public void TreeReportLeavesRoomForTheSubgroupIndent()
+        {
+            GroupsForm form = OpenGroups(AppWithGroups(), out TreeList tree);
+            XtraReport report = (XtraReport)Ui.Call(form, "CreateReport");
+            form.Close();
+            // The page is 650 wide and the groups window indents one level by 20.
+            XRControl detail = ((XRTable)report.Bands[BandKind.Detail].Controls[0]).Rows[0];
+            Assert.Equal(630, detail.Controls.Cast<XRControl>().Sum(cell => cell.WidthF), 3);
         }
 
         [Fact]

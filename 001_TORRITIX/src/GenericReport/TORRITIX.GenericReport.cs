@@ -314,7 +314,7 @@ namespace TORRITIX.GenericReport
 
         public virtual void SaveAsPdf()
         {
-            SaveFileDialog dlgSave = new SaveFileDialog();
+            using SaveFileDialog dlgSave = new SaveFileDialog();
             dlgSave.Title = "Zapisz jako";
             dlgSave.Filter = "pliki danych (*.pdf)|*.pdf";
             dlgSave.ValidateNames = true;

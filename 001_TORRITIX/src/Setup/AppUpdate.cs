@@ -6,6 +6,7 @@ using System;
 using System.Collections.Generic;
 using System.Collections.Specialized;
 using System.ComponentModel;
+using System.Configuration;
 using System.Diagnostics;
 using System.IO;
 using System.Net;
@@ -19,8 +20,8 @@ namespace TORRITIX.Setup
     public class AppUpdate
     {
         const string baseurl = "ftp://ftp.updates.example";
-        const string ftpusr = "<FTP_USER>";
-        const string ftppass = "<FTP_PASSWORD>" ;
+        static readonly string ftpusr = ConfigurationManager.AppSettings["UpdateFtpUser"];
+        static readonly string ftppass = ConfigurationManager.AppSettings["UpdateFtpPassword"];
 
         private string lastVersion = "";
         private string currentVersion = "";
@@ -407,6 +408,7 @@ namespace TORRITIX.Setup
                 ls.Add(info);
 
             }
+            streamReader.Close();
 
             double lastPercent;
 

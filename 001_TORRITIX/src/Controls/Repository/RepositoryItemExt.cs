@@ -200,13 +200,16 @@ namespace TORRITIX.Controls.Repository
 							if (!((ImageList)this.SmallImages).Images.Keys.Contains(imgkey))
 							{
 								Bitmap bm = new Bitmap(16, 16);
-								Graphics g = Graphics.FromImage(bm);
 								// The background cell must convert to an int ARGB; e.g. -65536
 								// gives opaque red.
 								Color bkg = Color.FromArgb((int)Convert.ChangeType(value.Rows[i][bkgofs], typeof(int)));
 								// The one-pixel border stays transparent: a 16x16 bitmap is filled
 								// only from (1,1) to (14,14).
-								g.FillRectangle(new SolidBrush(bkg), new Rectangle(1, 1, bm.Width - 2, bm.Height - 2));
+								using (Graphics g = Graphics.FromImage(bm))
+								using (SolidBrush brush = new SolidBrush(bkg))
+								{
+									g.FillRectangle(brush, new Rectangle(1, 1, bm.Width - 2, bm.Height - 2));
+								}
 								((ImageList)this.SmallImages).Images.Add(imgkey, bm);
 								imgindex = ((ImageList)this.SmallImages).Images.Count - 1;
 							}
@@ -246,6 +249,7 @@ namespace TORRITIX.Controls.Repository
 
 		private void InitializeCustomButton()
 		{
+			foreach (EditorButton button in this.Buttons) if (button.Kind == DevExpress.XtraEditors.Controls.ButtonPredefines.Close) return;
 			EditorButton customButton = new EditorButton();
 			// The predefined Close button kind marks the custom-colour button; the click handler
 			// recognises it by that kind.
@@ -300,10 +304,8 @@ namespace TORRITIX.Controls.Repository
 
 		public void SetStandardColors()
 		{
-			// Each call with CustomColors set adds another button and handler.
+			// With CustomColors set the first call adds the button and its handler; later calls find it.
 			if (CustomColors) InitializeCustomButton();
-			// The swatches need an image list, as Data builds one.
-			if (!NotShowImages) this.SmallImages = new ImageList { ImageSize = new Size(32, 12), TransparentColor = Color.Magenta };
 			Items.Clear();
 			if (mvarZeroItem != null)
 			{
@@ -390,13 +392,19 @@ namespace TORRITIX.Controls.Repository
 			int imgindex = -1;
 			if (!NotShowImages)
 			{
+				// The swatches need an image list, as Data builds one; a colour added before any
+				// list was set starts it.
+				if (this.SmallImages == null) this.SmallImages = new ImageList { ImageSize = new Size(32, 12), TransparentColor = Color.Magenta };
 				Bitmap bm = new Bitmap(32, 12);
-				Graphics g = Graphics.FromImage(bm);
-				// Draws a black outline, then fills the interior inset by one pixel with the
-				// colour.
+				// Draws a black outline on the edge pixels, then fills the interior inset by one
+				// pixel with the colour.
 				Color bkg = Color.FromArgb((int)Convert.ChangeType(argb, typeof(int)));
-				g.DrawRectangle(new Pen(Color.Black, 1), new Rectangle(0, 0, bm.Width, bm.Height));
-				g.FillRectangle(new SolidBrush(bkg), new Rectangle(1, 1, bm.Width - 2, bm.Height - 2));
+				using (Graphics g = Graphics.FromImage(bm))
+				using (SolidBrush brush = new SolidBrush(bkg))
+				{
+					g.DrawRectangle(Pens.Black, new Rectangle(0, 0, bm.Width - 1, bm.Height - 1));
+					g.FillRectangle(brush, new Rectangle(1, 1, bm.Width - 2, bm.Height - 2));
+				}
 				((ImageList)this.SmallImages).Images.Add(bm);
 				imgindex = ((ImageList)this.SmallImages).Images.Count - 1;
 			}
